@@ -111,8 +111,13 @@ public abstract class CvssScore : ISpanFormattable, ISpanParsable<CvssScore>
 /// <typeparam name="TVector">CVSS vector type.</typeparam>
 public sealed partial class CvssScore<TVector> : CvssScore where TVector : struct, ICvssVector<TVector>
 {
+    public CvssScore(TVector vector) : base(vector.CalculateBaseScore()) => this.Vector = vector;
+
     /// <summary>Gets the CVSS vector.</summary>
     public TVector Vector { get; }
+
+    /// <summary>Gets a qualitative severity of the vector.</summary>
+    public override string BaseSeverity => TVector.GetQualitativeSeverity(this.BaseScore);
 
     /// <summary>Gets the major version used by this score.</summary>
     public override decimal Version => this.Vector.Version;

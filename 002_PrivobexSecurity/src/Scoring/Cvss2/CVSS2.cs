@@ -55,6 +55,11 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
             throw new FormatException("Invalid CVSS2 vector string.");
     }
 
+    public static CVSS2 Parse(ReadOnlySpan<char> s, IFormatProvider? provider) => Parse(s);
+    public static CVSS2 Parse(string s, IFormatProvider? provider) => Parse(s.AsSpan());
+    public static bool TryParse(ReadOnlySpan<char> s, IFormatProvider? provider, out CVSS2 result) => TryParse(s, out result);
+    public static bool TryParse([NotNullWhen(true)] string? s, IFormatProvider? provider, out CVSS2 result) => TryParse(s.AsSpan(), out result);
+
     /// <summary>
     /// Keys may come in any order, so "C:C/AV:N/..." parses like the usual order; a repeated key,
     /// an unknown value letter or a missing slash fails. Unrecognized keys are skipped if their
@@ -177,24 +182,24 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
     }
 
     /// <summary>
-    /// Impact is one minus the product of the three unaffected fractions, and exploitability is
+    /// Impact is 10.41 times one minus the product of the three unaffected fractions, and exploitability is
     /// twenty times the product of the access weights. When all three impacts are None, impact is
     /// 0, so fImpact is 0 and the result is 0 whatever the access ratings.
     /// </summary>
     public decimal CalculateBaseScore()
     {
-        // Caps at 10 and rounds up to one decimal, e.g. 3.61 becomes 3.7 and 12 becomes 10.
+        // Caps at 10 and rounds to the nearest tenth, e.g. 6.208 becomes 6.2 and 12 becomes 10.
         static decimal RoundUp1(decimal num)
         {
-            return Math.Ceiling(Math.Min(num, 10) * 10) / 10;
+            return Math.Round(Math.Min(num, 10), 1, MidpointRounding.AwayFromZero);
         }
 
         var confImpact = Constants.ConfidentialityIntegrityAvailability.Get(this.ConfidentialityImpact);
         var integImpact = Constants.ConfidentialityIntegrityAvailability.Get(this.IntegrityImpact);
         var availImpact = Constants.ConfidentialityIntegrityAvailability.Get(this.AvailabilityImpact);
 
-        // Example: C:P, I:N, A:N gives 1 - 0.725 * 1 * 1 = 0.275.
-        var impact = 1 - (1 - confImpact) * (1 - integImpact) * (1 - availImpact);
+        // Example: C:P, I:N, A:N gives 10.41 * (1 - 0.725 * 1 * 1) = 2.86275.
+        var impact = 10.41M * (1 - (1 - confImpact) * (1 - integImpact) * (1 - availImpact));
         // Example: AV:N, AC:L, Au:N gives 20 * 1.0 * 0.71 * 0.704 = 9.9968.
         var exploitability = 20 * Constants.AccessVector.Get(this.AccessVector) * Constants.AccessComplexity.Get(this.AccessComplexity) * Constants.Authentication.Get(this.Authentication);
         var fImpact = impact == 0 ? 0 : 1.176M;
@@ -224,6 +229,8 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
         charsWritten = TemplateVector.Length;
         return true;
     }
+
+    public bool TryFormat(Span<char> destination, out int charsWritten, ReadOnlySpan<char> format, IFormatProvider? provider) => this.TryFormat(destination, out charsWritten);
 
     /// <summary>
     /// Produces the same text as TryFormat, and either output parses back to an equal vector.
