@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Privobex.Data;
-using TableTypes = Privobex.TelbeRo.Data.Tables.Types;
+using TableTypes = Privobex.TelbeRo.Data.TableTypes;
 
 namespace Privobex.TelbeRo.Data;
 
@@ -146,7 +146,7 @@ public static class DB
   /// <summary>
   /// Provides database access through an explicitly declared connection.
   /// </summary>
-  public sealed class Context : Privobex.TelbeRo.TelbeRoDatabaseContext
+  public sealed class Context : Privobex.TelbeRo.Data.TelbeRoDatabaseContext
   {
     /// <summary>
     /// Selects the configuration for the service.

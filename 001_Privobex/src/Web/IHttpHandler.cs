@@ -1,0 +1,9 @@
+namespace Privobex.Web;
+
+/// <summary>
+/// Answers a request.
+/// </summary>
+public interface IHttpHandler
+{
+    Task ProcessRequestAsync(AhHttpContext context);
+}
