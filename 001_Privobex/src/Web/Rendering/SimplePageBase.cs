@@ -60,8 +60,12 @@ public abstract class SimplePageBase : IHttpHandler
         await context.Response.WriteAsync(this.FauxMasterPage.Render(replacements));
     }
 
+    /// <summary>
+    /// Every page gets jquery, which page scripts use; modal pages also get their stylesheet.
+    /// </summary>
     protected virtual void IncludePageClientResources()
     {
+        this.IncludeClientResource(PrivobexLibCR.jquery);
         if (this.IsModal)
             this.IncludeClientResource(PrivobexLibWebCR.modal_css);
     }
