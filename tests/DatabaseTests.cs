@@ -1,4 +1,5 @@
 using Privobex.Data;
+using Privobex.Diagnostics;
 using Privobex.TelbeRo.Configuration;
 using Privobex.TelbeRo.Data;
 using Privobex.TelbeRo.Logging;
@@ -14,7 +15,12 @@ public static class TestDatabase
     private static readonly Lazy<TdsServer> server = new(() =>
     {
         var server = new TdsServer(0, new Procedures($"Data Source={Path.Combine(Path.GetTempPath(), $"security-tests-{Guid.NewGuid():N}.db")}"));
-        TelbeRoConfig.Initialize(() => new HttpClient(), () => new PrivobexSettingsConfig { ConnectionString = ConnectionString(server.Port) });
+        TelbeRoConfig.Initialize(() => new HttpClient(), () => new PrivobexSettingsConfig
+        {
+            ConnectionString = ConnectionString(server.Port),
+            MarkdownPath = Directory.CreateTempSubdirectory("security-library-").FullName,
+            Logging = { LogEnabled = true, MinimumLogLevel = MessageLevel.Warning, LogFilePath = Directory.CreateTempSubdirectory("security-log-").FullName }
+        });
         return server;
     });
 
@@ -32,6 +38,7 @@ public static class TestDatabase
     }
 }
 
+[Collection("Database")]
 public class DatabaseTests
 {
     public DatabaseTests() => _ = TestDatabase.Port;
