@@ -77,6 +77,8 @@ public class WebTests
         Assert.Contains($"/vulnerability/{scored}", filtered);
         Assert.DoesNotContain($"/vulnerability/{unscored}", filtered);
         Assert.Contains("<option value=\"No\" selected=\"selected\">", filtered);
+        var (_, unconverted) = await TestWebSite.GetAsync("/vulnerabilities?Search=GHSA-web-find&Take=many&IncludeNoScore=Maybe");
+        Assert.Contains($"/vulnerability/{scored}", unconverted);
         var (_, none) = await TestWebSite.GetAsync("/vulnerabilities?Search=nothing-matches-this");
         Assert.Contains("No vulnerabilities were found.", none);
     }
@@ -100,7 +102,9 @@ public class WebTests
         Assert.Equal(HttpStatusCode.OK, status);
         Assert.Contains("9.8 Critical", body);
         Assert.Contains("data-vector=\"CVSS:3.1/AV:N/AC:L/PR:N/UI:N/S:U/C:H/I:H/A:H\"", body);
-        Assert.Contains("<script src=\"/resources/scripts/cvsschart.js\">", body);
+        int jquery = body.IndexOf("jquery.min.js"), apexCss = body.IndexOf("apexcharts.css"), apex = body.IndexOf("apexcharts.js"), chart = body.IndexOf("<script src=\"/resources/scripts/cvsschart.js\">");
+        Assert.True(jquery >= 0 && jquery < apexCss && apexCss < apex && apex < chart, "resources out of dependency order");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(body, "jquery.min.js"));
         Assert.Contains("CWE-89: SQL Injection", body);
         Assert.Contains("<a href=\"https://example.org/b\">", body);
         Assert.Contains("<strong>bold</strong>", body);
