@@ -125,6 +125,16 @@ internal abstract class TelbeRoSimplePage : SimplePageBase
     }
 
     /// <summary>
+    /// Answers 404 with the message in place of the page's content.
+    /// </summary>
+    protected void ShowNotFound(string message)
+    {
+        this.Context.Response.StatusCode = Microsoft.AspNetCore.Http.StatusCodes.Status404NotFound;
+        this.Title = "Not Found";
+        this.MainContent.Add(new Div(InfoBox.Error(new P(message))) { Class = "content" });
+    }
+
+    /// <summary>
     /// Runs first in InitializeAsync, before any content is built; the default does nothing.
     /// </summary>
     protected virtual void ValidatePrivileges()

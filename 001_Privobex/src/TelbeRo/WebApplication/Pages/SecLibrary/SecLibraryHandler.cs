@@ -1,5 +1,4 @@
 using Markdig;
-using Microsoft.AspNetCore.Http;
 using Privobex.TelbeRo.Configuration;
 using Privobex.Web;
 using Privobex.Web.Controls;
@@ -47,9 +46,7 @@ internal sealed class SecLibraryHandler : TelbeRoSimplePage, IDynamicHttpHandler
     {
         if (!File.Exists(this.name))
         {
-            this.Context.Response.StatusCode = StatusCodes.Status404NotFound;
-            this.Title = "Not Found";
-            this.MainContent.Add(new Div(InfoBox.Error(new P("The article was not found."))) { Class = "content" });
+            this.ShowNotFound("The article was not found.");
             return;
         }
 
