@@ -152,6 +152,10 @@ public class WebTests
         using var cached = await TestWebSite.Client.SendAsync(request);
         Assert.Equal(HttpStatusCode.NotModified, cached.StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await TestWebSite.GetAsync("/resources/nothing.js")).Status);
+
+        using var unincluded = await TestWebSite.Client.GetAsync("/pages/site.css");
+        Assert.Equal("text/css", unincluded.Content.Headers.ContentType?.MediaType);
+        Assert.Equal("/*uninclused*/", await unincluded.Content.ReadAsStringAsync());
     }
 
     [Fact]

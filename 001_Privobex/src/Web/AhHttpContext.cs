@@ -28,8 +28,8 @@ public sealed class AhHttpContext
     public IHttpHandler? Handler { get; set; }
 
     /// <summary>
-    /// Sets Last-Modified and answers 304 when If-Modified-Since is not older; returns whether the
-    /// content must still be written.
+    /// Sets Last-Modified and answers 304 when If-Modified-Since is not older; returns true when
+    /// the 304 is answered and nothing more is written, false when the content must be written.
     /// </summary>
     public bool EnableCaching(DateTime lastModified)
     {
@@ -41,9 +41,9 @@ public sealed class AhHttpContext
         if (since != null && since >= modified)
         {
             this.Response.StatusCode = StatusCodes.Status304NotModified;
-            return false;
+            return true;
         }
-        return true;
+        return false;
     }
 }
 

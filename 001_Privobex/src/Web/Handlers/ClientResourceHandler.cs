@@ -38,7 +38,7 @@ public sealed class ClientResourceHandler : IDynamicHttpHandler
         return new Handler(ctx =>
         {
             ctx.Response.ContentType = FileTypes.GetContentType(name);
-            if (!ctx.EnableCaching(startTime))
+            if (ctx.EnableCaching(startTime))
                 return;
 
             using var stream = this.assembly.GetManifestResourceStream(name)!;

@@ -22,7 +22,7 @@ internal sealed class SecLibraryImageHandler : IDynamicHttpHandler
         return new Handler(ctx =>
         {
             ctx.Response.ContentType = FileTypes.GetContentType(path);
-            if (ctx.EnableCaching(File.GetLastWriteTimeUtc(path)))
+            if (!ctx.EnableCaching(File.GetLastWriteTimeUtc(path)))
                 ctx.HttpContext.Response.SendFileAsync(path).GetAwaiter().GetResult();
         });
     }
