@@ -61,7 +61,9 @@ public class AffectedVersionRangeTests
     [Theory]
     [InlineData("", "*", "(all)")]
     [InlineData("(all)", "*", "(all)")]
+    [InlineData("1.2.3", "1.2.3", "1.2.3")]
     [InlineData("[1.2.3]", "[1.2.3,1.2.3]", "≥ 1.2.3 & ≤ 1.2.3")]
+    [InlineData("(1.0,]", "(1.0,]", "> 1.0")]
     [InlineData("(0.1.2, 1.5.1)", "(0.1.2,1.5.1)", "> 0.1.2 & < 1.5.1")]
     [InlineData("[,2.0]", "[,2.0]", "≤ 2.0")]
     [InlineData("[1.0,2.0), (3.0,4.0]", "[1.0,2.0),(3.0,4.0]", "≥ 1.0 & < 2.0, > 3.0 & ≤ 4.0")]
@@ -91,7 +93,6 @@ public class AffectedVersionRangeTests
     [Fact]
     public void A_malformed_range_is_refused()
     {
-        Assert.Equal("*", AffectedVersionRange.Parse("1.0, 2.0").ToString());
         Assert.Equal("[1.0,2.0]", AffectedVersionRange.Parse("[1.0,2.0] junk").ToString());
         Assert.False(new AffectedVersionRange("1.0").TryFormat(new char[2], out _));
     }

@@ -94,18 +94,18 @@ public readonly partial struct AffectedVersionRange : ISpanFormattable, IParsabl
 
     /// <summary>
     /// Matches one bracketed interval at the start of the text: group 1 is the opening bracket,
-    /// group 2 an optional lower version, group 3 an optional upper version after a comma, and
-    /// group 4 the closing bracket; versions cannot contain commas or closing brackets.
+    /// group 2 an optional lower version, group 3 the upper version after a comma, empty when none
+    /// follows, and group 4 the closing bracket; versions cannot contain commas or closing brackets.
     /// </summary>
-    [GeneratedRegex(@"^(?<1>[\[(])\s*(?<2>[^,\]\)]+)?\s*(,\s*(?<3>[^,\]\)]+))?\s*(?<4>[\]\)])", RegexOptions.ExplicitCapture)]
+    [GeneratedRegex(@"^(?<1>[\[(])\s*(?<2>[^,\]\)]+)?\s*(,\s*(?<3>[^,\]\)]*))?\s*(?<4>[\]\)])", RegexOptions.ExplicitCapture)]
     private static partial Regex RangeRegex();
 
     public static AffectedVersionRange Parse(string? s)
     {
         var trimmed = s?.Trim();
 
-        // Null text, blank text and "(all)" in any letter case all yield All.
-        if (string.IsNullOrEmpty(trimmed) || string.Equals(trimmed, "(all)", StringComparison.OrdinalIgnoreCase))
+        // Null text, blank text, "*" and "(all)" in any letter case all yield All.
+        if (string.IsNullOrEmpty(trimmed) || trimmed == "*" || string.Equals(trimmed, "(all)", StringComparison.OrdinalIgnoreCase))
             return All;
 
         // Each parseNext call consumes one leading interval and adds it here; the loop stops when
@@ -115,10 +115,11 @@ public readonly partial struct AffectedVersionRange : ISpanFormattable, IParsabl
 
         while (parseNext()) ;
 
-        // One interval is stored directly; several are each wrapped, so the array shape matches
-        // the one Multiple builds.
+        // Text with no leading interval is a bare version, as Single stores it; one interval is
+        // stored directly; several are each wrapped, so the array shape matches the one Multiple
+        // builds.
         if (ranges.Count == 0)
-            return All;
+            return new(trimmed);
         else if (ranges.Count == 1)
             return new(ranges[0]);
 

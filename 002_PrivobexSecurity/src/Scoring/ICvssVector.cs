@@ -32,5 +32,5 @@ public interface ICvssVector : ISpanFormattable
     static abstract string GetQualitativeSeverity(decimal score);
 
     string IFormattable.ToString(string? format, IFormatProvider? formatProvider) => this.ToString();
-    bool ISpanFormattable.TryFormat(Span<char> destination, out int charsWritten, ReadOnlySpan<char> format, IFormatProvider? provider) => TryFormat(destination, out charsWritten, format, provider);
+    bool ISpanFormattable.TryFormat(Span<char> destination, out int charsWritten, ReadOnlySpan<char> format, IFormatProvider? provider) => TryFormat(destination, out charsWritten);
 }

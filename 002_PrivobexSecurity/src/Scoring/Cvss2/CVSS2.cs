@@ -149,7 +149,8 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
             }
         }
 
-        if (!av.HasValue || !ac.HasValue || !au.HasValue || !c.HasValue || !i.HasValue || !a.HasValue)
+        // One or two characters left after the last slash are not an entry.
+        if (!remaining.IsEmpty || !av.HasValue || !ac.HasValue || !au.HasValue || !c.HasValue || !i.HasValue || !a.HasValue)
             return false;
 
         value = new CVSS2
@@ -229,8 +230,6 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
         charsWritten = TemplateVector.Length;
         return true;
     }
-
-    public bool TryFormat(Span<char> destination, out int charsWritten, ReadOnlySpan<char> format, IFormatProvider? provider) => this.TryFormat(destination, out charsWritten);
 
     /// <summary>
     /// Produces the same text as TryFormat, and either output parses back to an equal vector.

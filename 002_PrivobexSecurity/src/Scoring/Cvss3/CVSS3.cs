@@ -162,7 +162,6 @@ public readonly struct CVSS3 : ICvssVector<CVSS3>
         charsWritten = text.TryCopyTo(destination) ? text.Length : 0;
         return charsWritten > 0;
     }
-    public bool TryFormat(Span<char> destination, out int charsWritten, ReadOnlySpan<char> format, IFormatProvider? provider) => this.TryFormat(destination, out charsWritten);
 
     public override string ToString()
     {
