@@ -194,19 +194,19 @@ namespace Privobex.TelbeRo.Data
                     if (match.Success)
                     {
                         var type = match.Groups[1].ValueSpan;
-                        var ns__name = Uri.UnescapeDataString(match.Groups[2].Value);
-                        var dq = string.Empty;
+                        var nameWithNamespace = Uri.UnescapeDataString(match.Groups[2].Value);
+                        var qualifiers = string.Empty;
                         if (match.Groups[3].Success)
                         {
                             // Qualifiers are ordered by key and only their unescaped values are
                             // shown. Any part that does not split into exactly a key and a value
                             // is dropped. For example, "os=linux&arch=x64" becomes "x64, linux".
                             var values = string.Join(", ", match.Groups[3].Value.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', StringSplitOptions.RemoveEmptyEntries)).Where(a => a.Length == 2).OrderBy(a => a[0]).Select(a => Uri.UnescapeDataString(a[1])));
-                            dq = " " + values;
+                            qualifiers = " " + values;
                         }
                         // The output looks like "@scope/lib x64, linux (npm)". Without qualifiers
                         // it is just "@scope/lib (npm)".
-                        return $"{ns__name}{dq} ({type})";
+                        return $"{nameWithNamespace}{qualifiers} ({type})";
                     }
                     else
                     {
@@ -228,15 +228,14 @@ namespace Privobex.TelbeRo.Data
                     var match = PUrlRegex().Match(this.PUrl_Text);
                     if (match.Success)
                     {
-                        var type = match.Groups[1].ValueSpan;
-                        var ns__name = Uri.UnescapeDataString(match.Groups[2].Value);
-                        var dq = string.Empty;
+                        var nameWithNamespace = Uri.UnescapeDataString(match.Groups[2].Value);
+                        var qualifiers = string.Empty;
                         if (match.Groups[3].Success)
                         {
                             var values = string.Join(", ", match.Groups[3].Value.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', StringSplitOptions.RemoveEmptyEntries)).Where(a => a.Length == 2).OrderBy(a => a[0]).Select(a => Uri.UnescapeDataString(a[1])));
-                            dq = " " + values;
+                            qualifiers = " " + values;
                         }
-                        return $"{ns__name}{dq}";
+                        return $"{nameWithNamespace}{qualifiers}";
                     }
                     else
                     {
@@ -300,8 +299,8 @@ namespace Privobex.TelbeRo.Data
                 // Two scopes order by sequence. A scope and an entry order by their timestamps, so
                 // entries fall among child scopes in time order. Comparing with any other node
                 // type throws.
-                return other is Tables.ScopedExecutionLogs x2 ? this.Scope_Sequence.CompareTo(x2.Scope_Sequence) : 
-                    other is Tables.ScopedExecutionLogEntries x8002 ? this.Start_Date.CompareTo(x8002.LogEntry_Date) : ThrowArgumentException();
+                return other is Tables.ScopedExecutionLogs scope ? this.Scope_Sequence.CompareTo(scope.Scope_Sequence) : 
+                    other is Tables.ScopedExecutionLogEntries entry ? this.Start_Date.CompareTo(entry.LogEntry_Date) : ThrowArgumentException();
             }
 
             /// <summary>
@@ -391,8 +390,8 @@ namespace Privobex.TelbeRo.Data
             {
                 // This is the mirror of the scope comparison. It must stay consistent with it, or
                 // sorting a mix of scopes and entries gives an unstable order.
-                return other is Tables.ScopedExecutionLogEntries x2 ? this.LogEntry_Sequence.CompareTo(x2.LogEntry_Sequence) : 
-                    other is Tables.ScopedExecutionLogs x8002 ? this.LogEntry_Date.CompareTo(x8002.Start_Date) : ThrowArgumentException();
+                return other is Tables.ScopedExecutionLogEntries entry ? this.LogEntry_Sequence.CompareTo(entry.LogEntry_Sequence) : 
+                    other is Tables.ScopedExecutionLogs scope ? this.LogEntry_Date.CompareTo(scope.Start_Date) : ThrowArgumentException();
             }
 
             /// <summary>

@@ -75,7 +75,7 @@ internal sealed partial class TelbeRoHttpModule(IHttpClientFactory httpClientFac
     protected override Task PostMapRequestHandlerAsync(AhHttpApplication app)
     {
         // add any handler-specific initialization
-        if (app.Context.Handler is TelbeRoSimplePage ilp)
+        if (app.Context.Handler is TelbeRoSimplePage)
             HttpArgumentProvider.InitializeArguments(app.Context.Handler, app.Context);
 
         return base.PostMapRequestHandlerAsync(app);
