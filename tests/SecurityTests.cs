@@ -1,6 +1,7 @@
 using Privobex.Security;
 using Privobex.Security.Scoring;
 using Privobex.Security.Scoring.Cvss2;
+using Privobex.Security.Scoring.Cvss3;
 
 namespace Security.Tests;
 

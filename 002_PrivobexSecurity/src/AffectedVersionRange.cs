@@ -331,8 +331,7 @@ public readonly partial struct AffectedVersionRange : ISpanFormattable, IParsabl
                     span[0] = this.ExclusiveMin ? '>' : '≥';
                     span[1] = ' ';
 
-                    var minVersion = this.MinVersion;
-                    if (!minVersion.TryCopyTo(span.Slice(2)))
+                    if (!this.MinVersion.TryCopyTo(span.Slice(2)))
                         return false;
 
                     span = span.Slice(this.MinVersion.Length + 2);
@@ -350,8 +349,7 @@ public readonly partial struct AffectedVersionRange : ISpanFormattable, IParsabl
                     span[0] = this.ExclusiveMax ? '<' : '≤';
                     span[1] = ' ';
 
-                    var maxVersion = this.MaxVersion;
-                    if (!maxVersion.TryCopyTo(span.Slice(2)))
+                    if (!this.MaxVersion.TryCopyTo(span.Slice(2)))
                         return false;
 
                     span = span.Slice(this.MaxVersion.Length + 2);

@@ -91,8 +91,7 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
             // Partial; "AV:N" is not taken for "A:" because index 1 is 'V'.
             if (remaining[1] == ':')
             {
-                var value2 = remaining[0];
-                switch (value2)
+                switch (remaining[0])
                 {
                     case 'C':
                         if (!TryParseMetric(remaining[2], ref c))
@@ -190,7 +189,7 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
     public decimal CalculateBaseScore()
     {
         // Caps at 10 and rounds to the nearest tenth, e.g. 6.208 becomes 6.2 and 12 becomes 10.
-        static decimal RoundUp1(decimal num)
+        static decimal RoundToTenth(decimal num)
         {
             return Math.Round(Math.Min(num, 10), 1, MidpointRounding.AwayFromZero);
         }
@@ -205,7 +204,7 @@ public readonly struct CVSS2 : ICvssVector<CVSS2>
         var exploitability = 20 * Constants.AccessVector.Get(this.AccessVector) * Constants.AccessComplexity.Get(this.AccessComplexity) * Constants.Authentication.Get(this.Authentication);
         var fImpact = impact == 0 ? 0 : 1.176M;
 
-        return RoundUp1((0.6M * impact + 0.4M * exploitability - 1.5M) * fImpact);
+        return RoundToTenth((0.6M * impact + 0.4M * exploitability - 1.5M) * fImpact);
     }
 
     /// <summary>

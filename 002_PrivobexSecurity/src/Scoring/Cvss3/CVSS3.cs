@@ -4,9 +4,8 @@
  * formula with its round-up rule, and GetQualitativeSeverity maps a score to the 3.x bands.
  */
 using System.Diagnostics.CodeAnalysis;
-using Privobex.Security.Scoring.Cvss3;
 
-namespace Privobex.Security.Scoring;
+namespace Privobex.Security.Scoring.Cvss3;
 
 public readonly struct CVSS3 : ICvssVector<CVSS3>
 {
