@@ -5,7 +5,7 @@ namespace Privobex.TelbeRo.Configuration;
 
 public static class TelbeRoConfig
 {
-    private static System.Func<System.Net.Http.HttpClient> createHttpClient;
+    private static Func<HttpClient> createHttpClient;
     private static Lazy<PrivobexSettingsConfig> config;
 
     public static bool Initialized { get; private set; }

@@ -73,7 +73,7 @@ public static class Program
 
         // The module gets the HTTP client factory and the "Privobex.Settings" section bound to
         // PrivobexSettingsConfig.
-        builder.Services.AddSingleton<IAhWebModule>(s => new TelbeRoHttpModule(s.GetRequiredService<IHttpClientFactory>(), s.GetRequiredService<IConfiguration>().GetSection("Privobex.Settings").Get<PrivobexSettingsConfig>()));
+        builder.Services.AddSingleton<IAhWebModule>(s => new TelbeRoHttpModule(s.GetRequiredService<IHttpClientFactory>(), s.GetRequiredService<IConfiguration>().GetSection(PrivobexSettingsConfig.PrivobexSettings).Get<PrivobexSettingsConfig>()));
 
         builder.Services.AddBackgroundTaskQueue();
         return builder;
