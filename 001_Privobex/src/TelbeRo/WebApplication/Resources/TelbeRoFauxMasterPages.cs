@@ -36,7 +36,7 @@ public static class TelbeRoFauxMasterPages
             using var stream = archive.GetEntry(name).Open();
             return FauxMasterPage.Load(stream);
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             throw;
         }
